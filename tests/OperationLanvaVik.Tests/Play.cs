@@ -1,0 +1,193 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using OperationLanvaVik;
+using Xunit;
+
+// One game window at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace OperationLanvaVik.Tests
+{
+    /// <summary>
+    /// A virtual SDL game controller, the pad the game reads as PlayerIndex.One.
+    /// </summary>
+    static class Pad
+    {
+        const string SDL = "libSDL2-2.0.so.0";
+        [DllImport(SDL)] static extern int SDL_JoystickAttachVirtual(int type, int naxes, int nbuttons, int nhats);
+        [DllImport(SDL)] static extern IntPtr SDL_JoystickOpen(int deviceIndex);
+        [DllImport(SDL)] static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
+        [DllImport(SDL)] static extern int SDL_JoystickSetVirtualAxis(IntPtr joystick, int axis, short value);
+
+        public const int A = 0, B = 1, X = 2, Start = 6, DPadUp = 11, DPadDown = 12, DPadLeft = 13, DPadRight = 14;
+        public const int LeftX = 0, LeftY = 1, LeftTrigger = 4, RightTrigger = 5;
+
+        static IntPtr joystick;
+
+        public static void Attach()
+        {
+            if (joystick == IntPtr.Zero)
+            {
+                joystick = SDL_JoystickOpen(SDL_JoystickAttachVirtual(1, 6, 15, 0));
+            }
+            for (int button = 0; button < 15; button++)
+            {
+                Button(button, false);
+            }
+            for (int axis = 0; axis < 6; axis++)
+            {
+                Axis(axis, 0);
+            }
+        }
+
+        public static void Button(int button, bool down)
+        {
+            SDL_JoystickSetVirtualButton(joystick, button, (byte)(down ? 1 : 0));
+        }
+
+        public static void Axis(int axis, short value)
+        {
+            SDL_JoystickSetVirtualAxis(joystick, axis, value);
+        }
+    }
+
+    /// <summary>
+    /// Runs the real game with a script: an iterator that yields once a frame, or yields another
+    /// iterator to run it first. The script runs after the scenes in each Update.
+    /// </summary>
+    public abstract class GameTest
+    {
+        // A game that is disposed, or finalized, breaks the next one's window: every game is kept.
+        static readonly List<OperationEngine> games = new List<OperationEngine>();
+
+        protected OperationEngine game;
+        protected readonly string table;
+
+        protected GameTest()
+        {
+            string home = Path.Combine(Path.GetTempPath(), "olv-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(home);
+            Environment.SetEnvironmentVariable("HOME", home);
+            table = Path.Combine(home, "SavedGames", "OperationLanvaVik", "OLanvaVikHS.xml");
+            Guide.SimulateTrialMode = true;
+        }
+
+        class Driver : GameComponent
+        {
+            readonly Stack<IEnumerator> steps = new Stack<IEnumerator>();
+            int framesLeft;
+            public Exception Error;
+
+            public Driver(Game game, IEnumerable script, int frames) : base(game)
+            {
+                steps.Push(script.GetEnumerator());
+                framesLeft = frames;
+            }
+
+            public override void Update(GameTime gameTime)
+            {
+                try
+                {
+                    if (--framesLeft < 0)
+                    {
+                        throw new TimeoutException("the script did not finish in time");
+                    }
+                    while (steps.Count > 0)
+                    {
+                        if (!steps.Peek().MoveNext())
+                        {
+                            steps.Pop();
+                        }
+                        else if (steps.Peek().Current is IEnumerable inner)
+                        {
+                            steps.Push(inner.GetEnumerator());
+                        }
+                        else
+                        {
+                            return;
+                        }
+                    }
+                    Game.Exit();
+                }
+                catch (Exception e)
+                {
+                    Error = e;
+                    Game.Exit();
+                }
+            }
+        }
+
+        protected void Run(Func<IEnumerable> script, int frames = 20000)
+        {
+            game = new OperationEngine();
+            games.Add(game);
+            game.IsFixedTimeStep = false;
+            Pad.Attach();
+            Driver driver = new Driver(game, script(), frames);
+            game.Components.Add(driver);
+            game.Run();
+            if (driver.Error != null)
+            {
+                ExceptionDispatchInfo.Capture(driver.Error).Throw();
+            }
+        }
+
+        protected static IEnumerable Frames(int count)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                yield return null;
+            }
+        }
+
+        protected static IEnumerable Until(Func<bool> condition)
+        {
+            while (!condition())
+            {
+                yield return null;
+            }
+        }
+
+        protected static IEnumerable Press(int button)
+        {
+            Pad.Button(button, true);
+            yield return Frames(3);
+            Pad.Button(button, false);
+            yield return Frames(3);
+        }
+
+        /// <summary>
+        /// Skips the intro and takes control with pad one.
+        /// </summary>
+        protected IEnumerable ToMenu()
+        {
+            yield return Press(Pad.A);
+            yield return Until(() => game.highScores != null);
+        }
+
+        protected static object Get(object owner, string field)
+        {
+            return owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+                .GetValue(owner);
+        }
+
+        protected static void Set(object owner, string field, object value)
+        {
+            owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+                .SetValue(owner, value);
+        }
+
+        protected static object Call(object owner, string method, params object[] arguments)
+        {
+            return owner.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(owner, arguments);
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using System.Collections;
+using System.Diagnostics;
+using Xunit;
+
+namespace OperationLanvaVik.Tests
+{
+    public class StartTests : GameTest
+    {
+        [Fact]
+        public void IntroPlaysThenMenuShows()
+        {
+            Stopwatch clock = Stopwatch.StartNew();
+            Run(Script);
+
+            IEnumerable Script()
+            {
+                yield return Frames(2);
+                Assert.True(game.sceneSplash.Visible && game.sceneSplash.Enabled);
+                Assert.False(game.sceneMenu.Visible);
+                yield return Until(() => game.sceneMenu.Enabled);
+                Assert.True(clock.Elapsed.TotalSeconds >= 3);
+                Assert.True(game.sceneMenu.Visible);
+                Assert.False(game.sceneSplash.Visible || game.sceneSplash.Enabled);
+            }
+        }
+    }
+}

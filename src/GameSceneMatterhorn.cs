@@ -715,18 +715,17 @@ namespace OperationLanvaVik
                 usingScope = true;
                 // Move scope
                 GamePadState gpState14 = GamePad.GetState(game.GamePadPlayerIndex);
-                if (gpState14.IsButtonDown(Buttons.DPadLeft))
+                if (gpState14.IsButtonDown(Buttons.DPadRight))
                 {
-                    // Offsets are kept between -screen size and 0. D-pad left increases the offset
-                    // and D-pad right decreases it, following the inverted offset arithmetic used
-                    // to place the shot.
+                    // Offsets are kept between -screen size and 0. The aim is the screen size plus
+                    // the offset, so D-pad right increases the offset and D-pad left decreases it.
                     if (vScope.X + 3 <= 0)
                     {
                         vScope.X = vScope.X + 3;
                     }
                 }
                 GamePadState gpState15 = GamePad.GetState(game.GamePadPlayerIndex);
-                if (gpState15.IsButtonDown(Buttons.DPadRight))
+                if (gpState15.IsButtonDown(Buttons.DPadLeft))
                 {
                     if (vScope.X + 3 >= screen.Width * -1)
                     {
@@ -734,7 +733,7 @@ namespace OperationLanvaVik
                     }
                 }
                 GamePadState gpState16 = GamePad.GetState(game.GamePadPlayerIndex);
-                if (gpState16.IsButtonDown(Buttons.DPadUp))
+                if (gpState16.IsButtonDown(Buttons.DPadDown))
                 {
                     if (vScope.Y + 3 <= 0)
                     {
@@ -742,7 +741,7 @@ namespace OperationLanvaVik
                     }
                 }
                 GamePadState gpState17 = GamePad.GetState(game.GamePadPlayerIndex);
-                if (gpState17.IsButtonDown(Buttons.DPadDown))
+                if (gpState17.IsButtonDown(Buttons.DPadUp))
                 {
                     if (vScope.Y + 3 >= screen.Height * -1)
                     {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -60,7 +61,8 @@ namespace OperationLanvaVik.Tests
 
     /// <summary>
     /// Runs the real game with a script: an iterator that yields once a frame, or yields another
-    /// iterator to run it first. The script runs after the scenes in each Update.
+    /// iterator to run it first. The script runs after the scenes in each Update. Software GL
+    /// draws about 30 frames a second, so only every 20th frame is drawn.
     /// </summary>
     public abstract class GameTest
     {
@@ -82,22 +84,28 @@ namespace OperationLanvaVik.Tests
         class Driver : GameComponent
         {
             readonly Stack<IEnumerator> steps = new Stack<IEnumerator>();
-            int framesLeft;
+            readonly Stopwatch clock = Stopwatch.StartNew();
+            readonly double seconds;
+            int frame;
             public Exception Error;
 
-            public Driver(Game game, IEnumerable script, int frames) : base(game)
+            public Driver(Game game, IEnumerable script, double seconds) : base(game)
             {
                 steps.Push(script.GetEnumerator());
-                framesLeft = frames;
+                this.seconds = seconds;
             }
 
             public override void Update(GameTime gameTime)
             {
                 try
                 {
-                    if (--framesLeft < 0)
+                    if (clock.Elapsed.TotalSeconds > seconds)
                     {
                         throw new TimeoutException("the script did not finish in time");
+                    }
+                    if (++frame % 20 != 0)
+                    {
+                        Game.SuppressDraw();
                     }
                     while (steps.Count > 0)
                     {
@@ -124,13 +132,13 @@ namespace OperationLanvaVik.Tests
             }
         }
 
-        protected void Run(Func<IEnumerable> script, int frames = 20000)
+        protected void Run(Func<IEnumerable> script, double seconds = 60)
         {
             game = new OperationEngine();
             games.Add(game);
             game.IsFixedTimeStep = false;
             Pad.Attach();
-            Driver driver = new Driver(game, script(), frames);
+            Driver driver = new Driver(game, script(), seconds);
             game.Components.Add(driver);
             game.Run();
             if (driver.Error != null)
@@ -172,16 +180,24 @@ namespace OperationLanvaVik.Tests
             yield return Until(() => game.highScores != null);
         }
 
+        static FieldInfo Field(object owner, string field)
+        {
+            Type type = owner.GetType();
+            while (type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) == null)
+            {
+                type = type.BaseType;
+            }
+            return type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+        }
+
         protected static object Get(object owner, string field)
         {
-            return owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
-                .GetValue(owner);
+            return Field(owner, field).GetValue(owner);
         }
 
         protected static void Set(object owner, string field, object value)
         {
-            owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
-                .SetValue(owner, value);
+            Field(owner, field).SetValue(owner, value);
         }
 
         protected static object Call(object owner, string method, params object[] arguments)

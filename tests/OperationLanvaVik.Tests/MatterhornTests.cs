@@ -1,0 +1,259 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Xunit;
+
+namespace OperationLanvaVik.Tests
+{
+    public class MatterhornTests : GameTest
+    {
+        GameSceneMatterhorn Stage
+        {
+            get { return game.sceneMatterhorn; }
+        }
+
+        List<Eagle> Eagles
+        {
+            get { return (List<Eagle>)Get(Stage, "vEagles"); }
+        }
+
+        int Count(string field)
+        {
+            return (int)Get(Stage, field);
+        }
+
+        int Kills()
+        {
+            return Count("birdsWithoutSpice") + Count("birdsWithSpice");
+        }
+
+        bool Flag(string field)
+        {
+            return (bool)Get(Stage, field);
+        }
+
+        Vector2 Aim()
+        {
+            return new Vector2(1280, 720) + (Vector2)Get(Stage, "vScope");
+        }
+
+        IEnumerable StartGame()
+        {
+            yield return ToMenu();
+            Set(Stage, "random", new Random(1));
+            yield return Press(Pad.A);
+            Assert.True(Stage.Enabled && Stage.Visible);
+            Assert.False(game.sceneMenu.Visible);
+        }
+
+        /// <summary>
+        /// Holds RT, steers the aim with the D-pad to the nearest flying eagle and fires X while
+        /// the aim is on it.
+        /// </summary>
+        IEnumerable Hunt(Func<bool> done)
+        {
+            Pad.Axis(Pad.RightTrigger, 32767);
+            bool fired = false;
+            while (!done())
+            {
+                Vector2 aim = Aim();
+                Eagle target = Eagles.Where(e => e.enabled && e.alive && e.location.X > 0 && e.location.X < 1130)
+                    .OrderBy(e => Vector2.Distance(e.location, aim)).FirstOrDefault();
+                Vector2 off = target == null ? Vector2.Zero : target.location + new Vector2(75) - aim;
+                Pad.Button(Pad.DPadRight, off.X > 3);
+                Pad.Button(Pad.DPadLeft, off.X < -3);
+                Pad.Button(Pad.DPadDown, off.Y > 3);
+                Pad.Button(Pad.DPadUp, off.Y < -3);
+                fired = !fired && target != null && Math.Abs(off.X) < 60 && Math.Abs(off.Y) < 60;
+                Pad.Button(Pad.X, fired);
+                yield return null;
+            }
+            Pad.Attach();
+        }
+
+        /// <summary>
+        /// Shoots nothing until the bottles are gone, going on to the next level when one passes.
+        /// </summary>
+        IEnumerable Lose()
+        {
+            while (!Flag("gameLevelFailed"))
+            {
+                if (Flag("gameLevelPassed"))
+                {
+                    yield return Press(Pad.A);
+                }
+                yield return null;
+            }
+        }
+
+        [Fact]
+        public void AShotOnAnEagleCountsAndBurstsBlood()
+        {
+            Run(Script);
+
+            IEnumerable Script()
+            {
+                yield return StartGame();
+                yield return Until(() => Eagles.Any(e => e.enabled && e.location.X > 0));
+                yield return Hunt(() => Kills() > 0);
+                Assert.Equal(1, Kills());
+                Eagle hit = Eagles.Single(e => !e.alive);
+                Assert.NotEmpty((List<Vector2>)Get(Stage, "vBulletHoles"));
+                Assert.InRange((int)Get(Get(Stage, "blood"), "live"), 40, 80);
+                yield return Until(() => hit.dead);
+                Assert.False(hit.enabled);
+                Assert.Equal(1, Kills());
+            }
+        }
+
+        [Fact]
+        public void StartPausesAndResumesOnRelease()
+        {
+            Run(Script);
+
+            IEnumerable Script()
+            {
+                yield return StartGame();
+                yield return Until(() => Eagles.Any(e => e.enabled && e.location.X > 0));
+                Pad.Button(Pad.Start, true);
+                yield return Frames(3);
+                Assert.False(Flag("gamePaused"));
+                Pad.Button(Pad.Start, false);
+                yield return Frames(3);
+                Assert.True(Flag("gamePaused"));
+
+                List<Vector2> before = Eagles.Select(e => e.location).ToList();
+                yield return Frames(200);
+                Assert.Equal(before, Eagles.Select(e => e.location));
+
+                yield return Press(Pad.Start);
+                Assert.False(Flag("gamePaused"));
+                Assert.NotEqual(before, Eagles.Select(e => e.location));
+            }
+        }
+
+        [Fact]
+        public void ClearingTheLevelShowsTheScoreAndAGoesOn()
+        {
+            Run(Script);
+
+            IEnumerable Script()
+            {
+                yield return StartGame();
+                yield return Hunt(() => Flag("gameLevelPassed") || Flag("gameLevelFailed"));
+                Assert.True(Flag("gameLevelPassed"));
+                int carrying = Count("birdsWithSpice");
+                Assert.Equal(Kills() - carrying / 2, game.gameTotalScore);
+
+                yield return Press(Pad.A);
+                Assert.False(Flag("gameLevelPassed"));
+                Assert.Equal(1, Count("gameStage"));
+                Assert.Equal(0, Kills());
+                Assert.Equal(0, Count("birdsAdded"));
+                Assert.Equal(200, Eagles.Count(e => !e.enabled && e.alive));
+
+                // Levels 2, 4 and 6 bring new backgrounds; the others keep the one before.
+                Assert.Same(Get(Stage, "tBackgroundGym"), Get(Stage, "tBackground"));
+                foreach (string background in new[] { "Tailor", "Tailor", "DiningRoom", "DiningRoom", "Snowy" })
+                {
+                    Set(Stage, "gameLevelPassed", true);
+                    yield return Press(Pad.A);
+                    Assert.Same(Get(Stage, "tBackground" + background), Get(Stage, "tBackground"));
+                }
+                Assert.Equal(6, Count("gameStage"));
+            }
+        }
+
+        [Fact]
+        public void LosingTheBottlesFailsAndGameOverSavesTheTotal()
+        {
+            Run(Script);
+
+            IEnumerable Script()
+            {
+                yield return StartGame();
+                game.gameTotalLivesLeft = 2;
+                game.gameTotalScore = 45;
+                yield return Lose();
+                Assert.Equal(1, game.gameTotalLivesLeft);
+                yield return Press(Pad.A);
+                Assert.False(Flag("gameLevelFailed"));
+                Assert.Equal(6, ((IList)Get(Stage, "vLanvaVik")).Count);
+
+                yield return Lose();
+                Assert.Equal(0, game.gameTotalLivesLeft);
+                yield return Press(Pad.A);
+                Assert.False(Stage.Visible || Stage.Enabled);
+                Assert.True(game.sceneMenu.Visible && game.sceneMenu.Enabled);
+
+                Guide.SimulateTrialMode = false;
+                yield return Press(Pad.DPadDown);
+                yield return Press(Pad.A);
+                HighScoreData shown = (HighScoreData)Get(game.sceneHighScores, "highscores");
+                Assert.Equal(new[] { "Player", "Not Signed In", "Player", "Player", "Player" }, shown.PlayerName);
+                Assert.Equal(new[] { 50, 45, 40, 30, 20 }, shown.Score);
+            }
+
+            // The table is still there on the next run.
+            Run(NextRun);
+
+            IEnumerable NextRun()
+            {
+                yield return ToMenu();
+                Assert.Equal(new[] { 50, 45, 40, 30, 20 }, game.highScores.LoadHighScores().Score);
+            }
+        }
+
+        [Fact]
+        public void TheDPadMovesTheAimItsWayAndCarriersCostHalfAPointRoundedDown()
+        {
+            Run(Script);
+
+            IEnumerable Script()
+            {
+                yield return StartGame();
+                Pad.Axis(Pad.RightTrigger, 32767);
+                foreach (int button in new[] { Pad.DPadRight, Pad.DPadLeft, Pad.DPadDown, Pad.DPadUp })
+                {
+                    Vector2 before = Aim();
+                    Pad.Button(button, true);
+                    yield return Frames(20);
+                    Pad.Button(button, false);
+                    yield return Frames(2);
+                    Vector2 moved = Aim() - before;
+                    Vector2 expected = button == Pad.DPadRight ? Vector2.UnitX : button == Pad.DPadLeft ? -Vector2.UnitX
+                        : button == Pad.DPadDown ? Vector2.UnitY : -Vector2.UnitY;
+                    Assert.True(Vector2.Dot(moved, expected) >= 50, button + " moved the aim by " + moved);
+                    Assert.Equal(0, Vector2.Dot(moved, new Vector2(expected.Y, expected.X)));
+                }
+                Pad.Axis(Pad.RightTrigger, 0);
+
+                game.gameTotalScore = 10;
+                Set(Stage, "birdsWithoutSpice", 5);
+                Set(Stage, "birdsWithSpice", 3);
+                Call(Stage, "CalculateScore");
+                Assert.Equal(10 + 8 - 1, game.gameTotalScore);
+            }
+        }
+
+        [Fact]
+        public void OnlyAPixelOpaqueOnBothSidesHits()
+        {
+            MethodInfo intersect = typeof(GameSceneMatterhorn).GetMethod("IntersectPixels", BindingFlags.NonPublic | BindingFlags.Static);
+            Color[] sprite = new Color[4 * 4];
+            sprite[1 + 2 * 4] = Color.White;
+            Color[] bullet = { Color.White };
+            Color[] clear = { Color.Transparent };
+            Rectangle spriteAt = new Rectangle(100, 50, 4, 4);
+
+            Assert.True((bool)intersect.Invoke(null, new object[] { spriteAt, sprite, new Rectangle(101, 52, 1, 1), bullet }));
+            Assert.False((bool)intersect.Invoke(null, new object[] { spriteAt, sprite, new Rectangle(102, 52, 1, 1), bullet }));
+            Assert.False((bool)intersect.Invoke(null, new object[] { spriteAt, sprite, new Rectangle(101, 52, 1, 1), clear }));
+            Assert.False((bool)intersect.Invoke(null, new object[] { spriteAt, sprite, new Rectangle(110, 52, 1, 1), bullet }));
+        }
+    }
+}

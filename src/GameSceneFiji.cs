@@ -90,10 +90,10 @@ namespace OperationLanvaVik
             shotFired[1] = game.Content.Load<SoundEffect>("Global/gunshot");
             shotFired[2] = game.Content.Load<SoundEffect>("Global/gunshot");
             shotFired[3] = game.Content.Load<SoundEffect>("Global/gunshot");
-            shotenemy[0] = game.Content.Load<SoundEffect>("Global/shoteagle0");
-            shotenemy[1] = game.Content.Load<SoundEffect>("Global/shoteagle1");
-            shotenemy[2] = game.Content.Load<SoundEffect>("Global/shoteagle2");
-            shotenemy[3] = game.Content.Load<SoundEffect>("Global/shoteagle3");
+            shotenemy[0] = game.Content.Load<SoundEffect>("Global/shotEagle0");
+            shotenemy[1] = game.Content.Load<SoundEffect>("Global/shotEagle1");
+            shotenemy[2] = game.Content.Load<SoundEffect>("Global/shotEagle2");
+            shotenemy[3] = game.Content.Load<SoundEffect>("Global/shotEagle3");
             // Pixel data is copied from the textures once, for the per-pixel collision tests.
             tdBullet = new Color[tBulletHole.Width * tBulletHole.Height];
             tBulletHole.GetData(tdBullet);
@@ -138,14 +138,14 @@ namespace OperationLanvaVik
                 GamePadState gamePadState = GamePad.GetState(game.GamePadPlayerIndex);
                 if (gamePadState.IsButtonDown(Buttons.A))
                 {
-                    // A retry also goes through ResetGame, so points earned on a failed attempt
-                    // are still added to the total.
+                    // The level counts are cleared before ResetGame, so kills from a failed
+                    // attempt earn nothing.
                     if (game.gameTotalLivesLeft != 0)
                     {
+                        ClearLevelScores();
                         ResetGame();
                         gameLevelPassed = false;
                         gameLevelFailed = false;
-                        ClearLevelScores();
                         SetupGameLevel(gameStage);
                     }
                     else
@@ -553,7 +553,7 @@ namespace OperationLanvaVik
                         // viewport, (-640,-360) becomes (635,355). The extra -5 on each axis moves
                         // the hole so it sits around the aim point.
                         vBulletHoles.Add(new Vector2(screen.Width + vScope.X - 5, screen.Height + vScope.Y - 5));
-                        shotFired[random.Next(0, 3)].Play();
+                        shotFired[random.Next(0, shotFired.Length)].Play();
                         Rectangle rectBullet = new Rectangle((int)(screen.Width + vScope.X - 5), (int)(screen.Height + vScope.Y - 5), tBulletHole.Width, tBulletHole.Height);
                         for (int creatureIndex = 0; creatureIndex < vCrab.Count; creatureIndex++)
                         {
@@ -580,7 +580,7 @@ namespace OperationLanvaVik
 
                                         vCrab[creatureIndex].alive = false;
                                         blood.AddParticles(new Vector2(rectBullet.X, rectBullet.Y));
-                                        shotenemy[random.Next(0, 3)].Play();
+                                        shotenemy[random.Next(0, shotenemy.Length)].Play();
                                     }
                                 }
                             }
@@ -611,7 +611,7 @@ namespace OperationLanvaVik
         private Color[] GetenemyTextureData(int i)
         {
             Color[] retCreature;
-            if (vCrab[i].flapped < 13)
+            if (vCrab[i].flapped < 10)
             {
                 retCreature = tdCrab4;
             }

@@ -26,68 +26,10 @@ namespace OperationLanvaVik.Tests
             return (int)Get(Stage, field);
         }
 
-        int Kills()
-        {
-            return Count("birdsWithoutSpice") + Count("birdsWithSpice");
-        }
-
-        bool Flag(string field)
-        {
-            return (bool)Get(Stage, field);
-        }
-
-        Vector2 Aim()
-        {
-            return new Vector2(1280, 720) + (Vector2)Get(Stage, "vScope");
-        }
-
-        IEnumerable StartGame()
-        {
-            yield return ToMenu();
-            Set(Stage, "random", new Random(1));
-            yield return Press(Pad.A);
-            Assert.True(Stage.Enabled && Stage.Visible);
-            Assert.False(game.sceneMenu.Visible);
-        }
-
-        /// <summary>
-        /// Holds RT, steers the aim with the D-pad to the nearest flying eagle and fires X while
-        /// the aim is on it.
-        /// </summary>
         IEnumerable Hunt(Func<bool> done)
         {
-            Pad.Axis(Pad.RightTrigger, 32767);
-            bool fired = false;
-            while (!done())
-            {
-                Vector2 aim = Aim();
-                Eagle target = Eagles.Where(e => e.enabled && e.alive && e.location.X > 0 && e.location.X < 1130)
-                    .OrderBy(e => Vector2.Distance(e.location, aim)).FirstOrDefault();
-                Vector2 off = target == null ? Vector2.Zero : target.location + new Vector2(75) - aim;
-                Pad.Button(Pad.DPadRight, off.X > 3);
-                Pad.Button(Pad.DPadLeft, off.X < -3);
-                Pad.Button(Pad.DPadDown, off.Y > 3);
-                Pad.Button(Pad.DPadUp, off.Y < -3);
-                fired = !fired && target != null && Math.Abs(off.X) < 60 && Math.Abs(off.Y) < 60;
-                Pad.Button(Pad.X, fired);
-                yield return null;
-            }
-            Pad.Attach();
-        }
-
-        /// <summary>
-        /// Shoots nothing until the bottles are gone, going on to the next level when one passes.
-        /// </summary>
-        IEnumerable Lose()
-        {
-            while (!Flag("gameLevelFailed"))
-            {
-                if (Flag("gameLevelPassed"))
-                {
-                    yield return Press(Pad.A);
-                }
-                yield return null;
-            }
+            return Hunt(Stage, () => Eagles.Where(e => e.enabled && e.alive && e.location.X > 0 && e.location.X < 1130)
+                .Select(e => e.location + new Vector2(75)), done);
         }
 
         [Fact]
@@ -99,14 +41,14 @@ namespace OperationLanvaVik.Tests
             {
                 yield return StartGame();
                 yield return Until(() => Eagles.Any(e => e.enabled && e.location.X > 0));
-                yield return Hunt(() => Kills() > 0);
-                Assert.Equal(1, Kills());
+                yield return Hunt(() => Kills(Stage) > 0);
+                Assert.Equal(1, Kills(Stage));
                 Eagle hit = Eagles.Single(e => !e.alive);
                 Assert.NotEmpty((List<Vector2>)Get(Stage, "vBulletHoles"));
                 Assert.InRange((int)Get(Get(Stage, "blood"), "live"), 40, 80);
                 yield return Until(() => hit.dead);
                 Assert.False(hit.enabled);
-                Assert.Equal(1, Kills());
+                Assert.Equal(1, Kills(Stage));
             }
         }
 
@@ -121,17 +63,17 @@ namespace OperationLanvaVik.Tests
                 yield return Until(() => Eagles.Any(e => e.enabled && e.location.X > 0));
                 Pad.Button(Pad.Start, true);
                 yield return Frames(3);
-                Assert.False(Flag("gamePaused"));
+                Assert.False(Flag(Stage, "gamePaused"));
                 Pad.Button(Pad.Start, false);
                 yield return Frames(3);
-                Assert.True(Flag("gamePaused"));
+                Assert.True(Flag(Stage, "gamePaused"));
 
                 List<Vector2> before = Eagles.Select(e => e.location).ToList();
                 yield return Frames(200);
                 Assert.Equal(before, Eagles.Select(e => e.location));
 
                 yield return Press(Pad.Start);
-                Assert.False(Flag("gamePaused"));
+                Assert.False(Flag(Stage, "gamePaused"));
                 Assert.NotEqual(before, Eagles.Select(e => e.location));
             }
         }
@@ -144,15 +86,15 @@ namespace OperationLanvaVik.Tests
             IEnumerable Script()
             {
                 yield return StartGame();
-                yield return Hunt(() => Flag("gameLevelPassed") || Flag("gameLevelFailed"));
-                Assert.True(Flag("gameLevelPassed"));
+                yield return Hunt(() => Flag(Stage, "gameLevelPassed") || Flag(Stage, "gameLevelFailed"));
+                Assert.True(Flag(Stage, "gameLevelPassed"));
                 int carrying = Count("birdsWithSpice");
-                Assert.Equal(Kills() - carrying / 2, game.gameTotalScore);
+                Assert.Equal(Kills(Stage) - carrying / 2, game.gameTotalScore);
 
                 yield return Press(Pad.A);
-                Assert.False(Flag("gameLevelPassed"));
+                Assert.False(Flag(Stage, "gameLevelPassed"));
                 Assert.Equal(1, Count("gameStage"));
-                Assert.Equal(0, Kills());
+                Assert.Equal(0, Kills(Stage));
                 Assert.Equal(0, Count("birdsAdded"));
                 Assert.Equal(200, Eagles.Count(e => !e.enabled && e.alive));
 
@@ -178,13 +120,13 @@ namespace OperationLanvaVik.Tests
                 yield return StartGame();
                 game.gameTotalLivesLeft = 2;
                 game.gameTotalScore = 45;
-                yield return Lose();
+                yield return Lose(Stage);
                 Assert.Equal(1, game.gameTotalLivesLeft);
                 yield return Press(Pad.A);
-                Assert.False(Flag("gameLevelFailed"));
+                Assert.False(Flag(Stage, "gameLevelFailed"));
                 Assert.Equal(6, ((IList)Get(Stage, "vLanvaVik")).Count);
 
-                yield return Lose();
+                yield return Lose(Stage);
                 Assert.Equal(0, game.gameTotalLivesLeft);
                 yield return Press(Pad.A);
                 Assert.False(Stage.Visible || Stage.Enabled);
@@ -219,18 +161,18 @@ namespace OperationLanvaVik.Tests
                 Pad.Axis(Pad.RightTrigger, 32767);
                 foreach (int button in new[] { Pad.DPadRight, Pad.DPadLeft, Pad.DPadDown, Pad.DPadUp })
                 {
-                    Vector2 before = Aim();
+                    Vector2 before = Aim(Stage);
                     Pad.Button(button, true);
                     yield return Frames(20);
                     Pad.Button(button, false);
                     yield return Frames(2);
-                    Vector2 moved = Aim() - before;
+                    Vector2 moved = Aim(Stage) - before;
                     Vector2 expected = button == Pad.DPadRight ? Vector2.UnitX : button == Pad.DPadLeft ? -Vector2.UnitX
                         : button == Pad.DPadDown ? Vector2.UnitY : -Vector2.UnitY;
                     Assert.True(Vector2.Dot(moved, expected) >= 50, button + " moved the aim by " + moved);
                     Assert.Equal(0, Vector2.Dot(moved, new Vector2(expected.Y, expected.X)));
                 }
-                Pad.Axis(Pad.RightTrigger, 0);
+                Pad.Axis(Pad.RightTrigger, Pad.Released);
 
                 game.gameTotalScore = 10;
                 Set(Stage, "birdsWithoutSpice", 5);

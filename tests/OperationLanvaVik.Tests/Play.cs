@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
@@ -29,6 +30,8 @@ namespace OperationLanvaVik.Tests
 
         public const int A = 0, B = 1, X = 2, Start = 6, DPadUp = 11, DPadDown = 12, DPadLeft = 13, DPadRight = 14;
         public const int LeftX = 0, LeftY = 1, LeftTrigger = 4, RightTrigger = 5;
+        // A trigger's whole range is the virtual axis' range, so 0 reads half pressed.
+        public const short Released = -32768;
 
         static IntPtr joystick;
 
@@ -38,13 +41,18 @@ namespace OperationLanvaVik.Tests
             {
                 joystick = SDL_JoystickOpen(SDL_JoystickAttachVirtual(1, 6, 15, 0));
             }
+            Release();
+        }
+
+        public static void Release()
+        {
             for (int button = 0; button < 15; button++)
             {
                 Button(button, false);
             }
             for (int axis = 0; axis < 6; axis++)
             {
-                Axis(axis, 0);
+                Axis(axis, axis < LeftTrigger ? (short)0 : Released);
             }
         }
 
@@ -147,6 +155,75 @@ namespace OperationLanvaVik.Tests
             }
         }
 
+        protected static int Kills(GameScene stage)
+        {
+            return (int)Get(stage, "birdsWithoutSpice") + (int)Get(stage, "birdsWithSpice");
+        }
+
+        protected static bool Flag(GameScene stage, string field)
+        {
+            return (bool)Get(stage, field);
+        }
+
+        /// <summary>
+        /// Shoots nothing until the stage's level fails, going on to the next level when one passes.
+        /// </summary>
+        protected static IEnumerable Lose(GameScene stage)
+        {
+            while (!Flag(stage, "gameLevelFailed"))
+            {
+                if (Flag(stage, "gameLevelPassed"))
+                {
+                    yield return Press(Pad.A);
+                }
+                yield return null;
+            }
+        }
+
+        protected static Vector2 Aim(GameScene stage)
+        {
+            return new Vector2(1280, 720) + (Vector2)Get(stage, "vScope");
+        }
+
+        /// <summary>
+        /// Holds the scope, steers the aim to the nearest target and fires while the aim is on it:
+        /// RT, the D-pad and X in Matterhorn; LT, the left stick and RT in Fiji.
+        /// </summary>
+        protected static IEnumerable Hunt(GameScene stage, Func<IEnumerable<Vector2>> targets, Func<bool> done)
+        {
+            bool fiji = stage is GameSceneFiji;
+            Pad.Axis(fiji ? Pad.LeftTrigger : Pad.RightTrigger, 32767);
+            bool fired = false;
+            while (!done())
+            {
+                Vector2 aim = Aim(stage);
+                Vector2 off = targets().Select(t => t - aim).OrderBy(t => t.Length()).FirstOrDefault(new Vector2(float.NaN));
+                if (fiji)
+                {
+                    Pad.Axis(Pad.LeftX, (short)(off.X > 3 ? 32767 : off.X < -3 ? -32768 : 0));
+                    Pad.Axis(Pad.LeftY, (short)(off.Y > 3 ? 32767 : off.Y < -3 ? -32768 : 0));
+                }
+                else
+                {
+                    Pad.Button(Pad.DPadRight, off.X > 3);
+                    Pad.Button(Pad.DPadLeft, off.X < -3);
+                    Pad.Button(Pad.DPadDown, off.Y > 3);
+                    Pad.Button(Pad.DPadUp, off.Y < -3);
+                }
+                fired = !fired && Math.Abs(off.X) < 40 && Math.Abs(off.Y) < 40;
+                if (fiji)
+                {
+                    Pad.Axis(Pad.RightTrigger, fired ? (short)32767 : Pad.Released);
+                }
+                else
+                {
+                    Pad.Button(Pad.X, fired);
+                }
+                yield return null;
+            }
+            Pad.Release();
+        }
+
         protected static IEnumerable Frames(int count)
         {
             for (int i = 0; i < count; i++)
@@ -178,6 +255,18 @@ namespace OperationLanvaVik.Tests
         {
             yield return Press(Pad.A);
             yield return Until(() => game.highScores != null);
+        }
+
+        /// <summary>
+        /// Chooses Start Game, with the Matterhorn stage's random numbers seeded.
+        /// </summary>
+        protected IEnumerable StartGame()
+        {
+            yield return ToMenu();
+            Set(game.sceneMatterhorn, "random", new Random(1));
+            yield return Press(Pad.A);
+            Assert.True(game.sceneMatterhorn.Enabled && game.sceneMatterhorn.Visible);
+            Assert.False(game.sceneMenu.Visible);
         }
 
         static FieldInfo Field(object owner, string field)

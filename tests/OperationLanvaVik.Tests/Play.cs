@@ -27,6 +27,7 @@ namespace OperationLanvaVik.Tests
         [DllImport(SDL)] static extern IntPtr SDL_JoystickOpen(int deviceIndex);
         [DllImport(SDL)] static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
         [DllImport(SDL)] static extern int SDL_JoystickSetVirtualAxis(IntPtr joystick, int axis, short value);
+        [DllImport(SDL)] static extern int SDL_PushEvent(byte[] sdlEvent);
 
         public const int A = 0, B = 1, X = 2, Start = 6, DPadUp = 11, DPadDown = 12, DPadLeft = 13, DPadRight = 14;
         public const int LeftX = 0, LeftY = 1, LeftTrigger = 4, RightTrigger = 5;
@@ -64,6 +65,18 @@ namespace OperationLanvaVik.Tests
         public static void Axis(int axis, short value)
         {
             SDL_JoystickSetVirtualAxis(joystick, axis, value);
+        }
+
+        /// <summary>
+        /// Queues a keyboard event, SDL_KEYDOWN or SDL_KEYUP, for an SDL key code.
+        /// </summary>
+        public static void Key(int key, bool down)
+        {
+            byte[] sdlEvent = new byte[56];
+            BitConverter.GetBytes(down ? 0x300 : 0x301).CopyTo(sdlEvent, 0);
+            sdlEvent[12] = (byte)(down ? 1 : 0);
+            BitConverter.GetBytes(key).CopyTo(sdlEvent, 20);
+            SDL_PushEvent(sdlEvent);
         }
     }
 

@@ -23,5 +23,23 @@ namespace OperationLanvaVik.Tests
                 Assert.False(game.sceneSplash.Visible || game.sceneSplash.Enabled);
             }
         }
+
+        [Fact]
+        public void EscapeSkipsTheIntro()
+        {
+            Stopwatch clock = Stopwatch.StartNew();
+            Run(Script);
+
+            IEnumerable Script()
+            {
+                yield return Frames(2);
+                Pad.Key(27, true);
+                yield return Until(() => game.sceneMenu.Enabled);
+                Pad.Key(27, false);
+                Assert.True(clock.Elapsed.TotalSeconds < 3);
+                Assert.True(game.sceneMenu.Visible);
+                Assert.False(game.sceneSplash.Visible || game.sceneSplash.Enabled);
+            }
+        }
     }
 }

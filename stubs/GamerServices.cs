@@ -136,7 +136,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         }
     }
 
-    public class SignedInGamer : Gamer
+    public class SignedInGamer
     {
         public string Gamertag { get; private set; }
 

@@ -284,12 +284,11 @@ namespace OperationLanvaVik.Tests
 
         static FieldInfo Field(object owner, string field)
         {
-            Type type = owner.GetType();
-            while (type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) == null)
+            FieldInfo info;
+            for (Type type = owner.GetType(); (info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)) == null; type = type.BaseType)
             {
-                type = type.BaseType;
             }
-            return type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            return info;
         }
 
         protected static object Get(object owner, string field)

@@ -27,6 +27,7 @@ namespace OperationLanvaVik
                 if (localStorage != null && localStorage.IsConnected)
                 {
                     localStorageContainer = localStorage.OpenContainer("OperationLanvaVik");
+
                     try
                     {
                         string fileName = Path.Combine(localStorageContainer.Path, "OLanvaVikHS.xml");
@@ -97,23 +98,29 @@ namespace OperationLanvaVik
                 {
                     localStorageContainer = localStorage.OpenContainer("OperationLanvaVik");
 
-                    string fileName = Path.Combine(localStorageContainer.Path, "OLanvaVikHS.xml");
-
-                    FileStream hsFile = File.Open(fileName, FileMode.Create);
-
                     try
                     {
-                        XmlSerializer xmlHSData = new XmlSerializer(typeof(HighScoreData));
+                        string fileName = Path.Combine(localStorageContainer.Path, "OLanvaVikHS.xml");
 
-                        xmlHSData.Serialize(hsFile, data);
+                        FileStream hsFile = File.Open(fileName, FileMode.Create);
+
+                        try
+                        {
+                            XmlSerializer xmlHSData = new XmlSerializer(typeof(HighScoreData));
+
+                            xmlHSData.Serialize(hsFile, data);
+                        }
+                        finally
+                        {
+                            // The stream is closed even if serialization throws.
+                            hsFile.Close();
+                        }
                     }
                     finally
                     {
-                        // The stream is closed even if serialization throws.
-                        hsFile.Close();
+                        // Disposed even if writing fails, so the container can be opened again.
+                        localStorageContainer.Dispose();
                     }
-
-                    localStorageContainer.Dispose();
                 }
             }
             catch
@@ -134,22 +141,28 @@ namespace OperationLanvaVik
                 {
                     localStorageContainer = localStorage.OpenContainer("OperationLanvaVik");
 
-                    string fileName = Path.Combine(localStorageContainer.Path, "OLanvaVikHS.xml");
-
-                    FileStream hsFile = File.OpenRead(fileName);
-
                     try
                     {
-                        XmlSerializer xmlHSData = new XmlSerializer(typeof(HighScoreData));
+                        string fileName = Path.Combine(localStorageContainer.Path, "OLanvaVikHS.xml");
 
-                        data = (HighScoreData)xmlHSData.Deserialize(hsFile);
+                        FileStream hsFile = File.OpenRead(fileName);
+
+                        try
+                        {
+                            XmlSerializer xmlHSData = new XmlSerializer(typeof(HighScoreData));
+
+                            data = (HighScoreData)xmlHSData.Deserialize(hsFile);
+                        }
+                        finally
+                        {
+                            hsFile.Close();
+                        }
                     }
                     finally
                     {
-                        hsFile.Close();
+                        // Disposed even if opening or reading the file fails, so it opens again.
+                        localStorageContainer.Dispose();
                     }
-
-                    localStorageContainer.Dispose();
 
                     return data;
                 }

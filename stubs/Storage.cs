@@ -1,13 +1,17 @@
 // Stand-in for XNA 3.1's storage device (Microsoft.Xna.Framework.Storage), which MonoGame lacks:
 // one always-connected device whose containers are folders under the user's home,
-// ~/SavedGames/<title name>.
+// ~/SavedGames/<title name>. As on the device, a container that is open cannot be opened again
+// until it is disposed.
 using System;
+using System.Collections.Generic;
 using System.IO;
 
 namespace Microsoft.Xna.Framework.Storage
 {
     public class StorageDevice
     {
+        internal static readonly HashSet<string> open = new HashSet<string>();
+
         public bool IsConnected
         {
             get { return true; }
@@ -15,8 +19,13 @@ namespace Microsoft.Xna.Framework.Storage
 
         public StorageContainer OpenContainer(string titleName)
         {
-            return new StorageContainer(System.IO.Path.Combine(
-                Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "SavedGames", titleName));
+            string path = System.IO.Path.Combine(
+                Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "SavedGames", titleName);
+            if (!open.Add(path))
+            {
+                throw new InvalidOperationException("The container " + titleName + " is already open.");
+            }
+            return new StorageContainer(path);
         }
     }
 
@@ -32,6 +41,7 @@ namespace Microsoft.Xna.Framework.Storage
 
         public void Dispose()
         {
+            StorageDevice.open.Remove(Path);
         }
     }
 }

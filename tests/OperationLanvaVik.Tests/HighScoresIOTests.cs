@@ -22,13 +22,20 @@ namespace OperationLanvaVik.Tests
         }
 
         [Fact]
-        public void AnUnreadableTableGivesOneEmptyEntry()
+        public void AnUnreadableTableGivesOneEmptyEntryAndTheNextSaveReplacesIt()
         {
             Directory.CreateDirectory(Path.GetDirectoryName(table));
             File.WriteAllText(table, "not a table");
-            HighScoreData data = new GameHighScoresIO(null, new StorageDevice()).LoadHighScores();
+            GameHighScoresIO scores = new GameHighScoresIO(null, new StorageDevice());
+            HighScoreData data = scores.LoadHighScores();
             Assert.Equal(new[] { "NA" }, data.PlayerName);
             Assert.Equal(new[] { 0 }, data.Score);
+
+            // The failed read leaves the container closed, so a save can open it.
+            scores.SaveHighScore(5, "Ann");
+            data = new GameHighScoresIO(null, new StorageDevice()).LoadHighScores();
+            Assert.Equal(new[] { "Ann" }, data.PlayerName);
+            Assert.Equal(new[] { 5 }, data.Score);
         }
     }
 }

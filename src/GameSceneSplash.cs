@@ -150,8 +150,13 @@ namespace OperationLanvaVik
         /// </summary>
         private void LoadingComplete()
         {
-            // Enabled and Visible are cleared before the player is disposed, so neither Update nor
-            // Draw runs this scene again to reach the disposed player.
+            // Update can call this more than once in a frame (the video ends while A is held, or A
+            // and Escape come together). Enabled is cleared by the first call, so only that one
+            // stops and disposes the player, and no later frame runs this scene to reach it.
+            if (!Enabled)
+            {
+                return;
+            }
             videoPlayer.Stop();
             Visible = false;
             Enabled = false;

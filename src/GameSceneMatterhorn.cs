@@ -151,11 +151,15 @@ namespace OperationLanvaVik
 
         /// <summary>
         /// SetupGameLevel must come before ResetGame, because SetupEagles reads canEnterSideRight
-        /// when it decides each eagle's entry side.
+        /// when it decides each eagle's entry side. The result flags and level counters left by a
+        /// game that ended are cleared first, so the new game adds nothing for them.
         /// </summary>
         public void Start()
         {
             gameStage = 0;
+            gameLevelPassed = false;
+            gameLevelFailed = false;
+            ClearLevelScores();
             SetupGameLevel(gameStage);
             ResetGame();
         }
@@ -338,9 +342,9 @@ namespace OperationLanvaVik
         }
 
         /// <summary>
-        /// An eagle counts as cleared once it is dead or has flown past the right edge. Eagles that
-        /// were never enabled stay off-screen left and are not counted, so passing needs every
-        /// spawned eagle of the level resolved.
+        /// An eagle counts as cleared once it is dead or has flown right past the right edge. Eagles
+        /// that wait or enter past the right edge fly left and are not counted, nor are those never
+        /// enabled off-screen left, so passing needs every spawned eagle of the level resolved.
         /// </summary>
         private void CheckLevelPassed()
         {
@@ -355,7 +359,7 @@ namespace OperationLanvaVik
                         {
                             eaglesCleared++;
                         }
-                        else if (vEagles[i].location.X > screen.Width)
+                        else if (vEagles[i].location.X > screen.Width && vEagles[i].flyRight)
                         {
                             eaglesCleared++;
                         }
@@ -662,7 +666,8 @@ namespace OperationLanvaVik
                 }
             }
 
-            for (int i = 0; i < vSplatter.Count; i++)
+            // From the end, so removing one does not skip the next.
+            for (int i = vSplatter.Count - 1; i >= 0; i--)
             {
                 vSplatter[i].duration--;
                 if (vSplatter[i].duration < 0)
@@ -727,7 +732,7 @@ namespace OperationLanvaVik
                 GamePadState gpState15 = GamePad.GetState(game.GamePadPlayerIndex);
                 if (gpState15.IsButtonDown(Buttons.DPadLeft))
                 {
-                    if (vScope.X + 3 >= screen.Width * -1)
+                    if (vScope.X - 3 >= screen.Width * -1)
                     {
                         vScope.X = vScope.X - 3;
                     }
@@ -743,7 +748,7 @@ namespace OperationLanvaVik
                 GamePadState gpState17 = GamePad.GetState(game.GamePadPlayerIndex);
                 if (gpState17.IsButtonDown(Buttons.DPadUp))
                 {
-                    if (vScope.Y + 3 >= screen.Height * -1)
+                    if (vScope.Y - 3 >= screen.Height * -1)
                     {
                         vScope.Y = vScope.Y - 3;
                     }

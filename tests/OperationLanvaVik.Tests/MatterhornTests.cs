@@ -107,6 +107,13 @@ namespace OperationLanvaVik.Tests
                     Assert.Same(Get(Stage, "tBackground" + background), Get(Stage, "tBackground"));
                 }
                 Assert.Equal(6, Count("gameStage"));
+
+                // Level 6 lets eagles in from the right: those waiting or just come in past the
+                // right edge are not cleared, so all spawned at once does not pass the level.
+                Set(Stage, "spawnRate", 1f);
+                yield return Until(() => Count("birdsAdded") == Count("eaglesToClear"));
+                yield return Frames(2);
+                Assert.False(Flag(Stage, "gameLevelPassed"));
             }
         }
 
@@ -128,6 +135,8 @@ namespace OperationLanvaVik.Tests
 
                 yield return Lose(Stage);
                 Assert.Equal(0, game.gameTotalLivesLeft);
+                // Eagles shot in the attempt that ends the game.
+                Set(Stage, "birdsWithoutSpice", 4);
                 yield return Press(Pad.A);
                 Assert.False(Stage.Visible || Stage.Enabled);
                 Assert.True(game.sceneMenu.Visible && game.sceneMenu.Enabled);
@@ -138,6 +147,15 @@ namespace OperationLanvaVik.Tests
                 HighScoreData shown = (HighScoreData)Get(game.sceneHighScores, "highscores");
                 Assert.Equal(new[] { "Player", "Not Signed In", "Player", "Player", "Player" }, shown.PlayerName);
                 Assert.Equal(new[] { 50, 45, 40, 30, 20 }, shown.Score);
+
+                // A new game starts clean: no result screen, and nothing from the last game.
+                yield return Press(Pad.B);
+                yield return Press(Pad.DPadUp);
+                yield return Press(Pad.A);
+                Assert.True(Stage.Enabled);
+                Assert.False(Flag(Stage, "gameLevelFailed"));
+                Assert.Equal(0, Kills(Stage));
+                Assert.Equal(0, game.gameTotalScore);
             }
 
             // The table is still there on the next run.

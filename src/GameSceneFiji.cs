@@ -174,9 +174,10 @@ namespace OperationLanvaVik
             int offScreen = 0;
             for (int index = 0; index < vLanvaVik.Count; index++)
             {
-                // An item counts as lost once its position minus its width is more than 300 px
-                // past either edge of the screen.
-                if ((vLanvaVik[index].location.X - tOSFiji.Width) > screen.Width + 300)
+                // An item counts as lost once it is more than 300 px past the right edge, or its
+                // position minus its width is more than 300 px past the left edge. A carried item,
+                // 20 px right of its crab, is so lost before the crab counts as gone.
+                if (vLanvaVik[index].location.X > screen.Width + 300)
                 {
                     offScreen++;
                 }
@@ -464,8 +465,8 @@ namespace OperationLanvaVik
                     vLanvaVik[i].location = new Vector2(vCrab[IsLanvaVikBeingCarried(i)].location.X + 20, vCrab[IsLanvaVikBeingCarried(i)].location.Y-30);
                 }
             }
-            //  Lower Duration of bullet splath
-            for (int index = 0; index < vSplatter.Count; index++)
+            //  Lower Duration of bullet splath, from the end so a removal skips none
+            for (int index = vSplatter.Count - 1; index >= 0; index--)
             {
                 vSplatter[index].duration--;
                 if (vSplatter[index].duration < 0)
@@ -519,7 +520,7 @@ namespace OperationLanvaVik
                 GamePadState rightScopeState = GamePad.GetState(game.GamePadPlayerIndex);
                 if (rightScopeState.IsButtonDown(Buttons.LeftThumbstickLeft))
                 {
-                    if (vScope.X + 3 >= screen.Width * -1)
+                    if (vScope.X - 3 >= screen.Width * -1)
                     {
                         vScope.X -= 3;
                     }
@@ -535,7 +536,7 @@ namespace OperationLanvaVik
                 GamePadState downScopeState = GamePad.GetState(game.GamePadPlayerIndex);
                 if (downScopeState.IsButtonDown(Buttons.LeftThumbstickUp))
                 {
-                    if (vScope.Y + 3 >= screen.Height * -1)
+                    if (vScope.Y - 3 >= screen.Height * -1)
                     {
                         vScope.Y -= 3;
                     }

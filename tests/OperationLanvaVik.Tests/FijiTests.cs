@@ -104,15 +104,33 @@ namespace OperationLanvaVik.Tests
         }
 
         [Fact]
-        public void GameOverSavesTheTotalAndGoesToTheMenu()
+        public void ALastCrabCarryingTheLastItemOffFailsAndGameOverSavesTheTotal()
         {
             Run(Script);
 
             IEnumerable Script()
             {
                 yield return ToFiji();
-                game.gameTotalLivesLeft = 1;
+                game.gameTotalLivesLeft = 2;
                 game.gameTotalScore = 45;
+
+                // Nine items are gone and every crab but one is dead; the last crab carries the
+                // last item off to the right. The level fails, it does not pass.
+                Crabs.Clear();
+                Items.Clear();
+                for (int i = 0; i < 19; i++)
+                {
+                    Crabs.Add(new Crab(-500, 600, true) { alive = false, dead = true });
+                }
+                for (int i = 0; i < 10; i++)
+                {
+                    Items.Add(new LanvaVik(i < 9 ? 2000 : 1420, 570));
+                }
+                Crabs.Add(new Crab(1400, 600, true) { hasLanvaVik = 9 });
+                yield return Until(() => Flag(Stage, "gameLevelFailed") || Flag(Stage, "gameLevelPassed"));
+                Assert.True(Flag(Stage, "gameLevelFailed"));
+                yield return Press(Pad.A);
+
                 yield return Lose(Stage);
                 Assert.Equal(0, game.gameTotalLivesLeft);
                 yield return Press(Pad.A);

@@ -27,7 +27,6 @@ namespace OperationLanvaVik
                 if (localStorage != null && localStorage.IsConnected)
                 {
                     localStorageContainer = localStorage.OpenContainer("OperationLanvaVik");
-
                     try
                     {
                         string fileName = Path.Combine(localStorageContainer.Path, "OLanvaVikHS.xml");
